@@ -1,0 +1,6 @@
+namespace MYOBJ
+{
+    public delegate bool dataCallback(ulong type, int length, byte[] arrMsg);
+
+    public delegate void msgCallback(int type, string log);
+}

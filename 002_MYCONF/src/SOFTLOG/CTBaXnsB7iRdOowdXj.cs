@@ -1,0 +1,4 @@
+namespace SOFTLOG
+{
+    public delegate void msgCallback(string log);
+}
