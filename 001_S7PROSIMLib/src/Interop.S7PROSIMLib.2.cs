@@ -102,6 +102,11 @@ namespace S7PROSIMLib
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(30)]
         public virtual extern void StartPLCSimExt([In, MarshalAs(UnmanagedType.BStr)] string plcFile);
+        public virtual extern event IS7ProSimEvents_ScanFinishedEventHandler ScanFinished;
+        public virtual extern event IS7ProSimEvents_ConnectionErrorEventHandler ConnectionError;
+        public virtual extern event IS7ProSimEvents_PLCSimStateChangedEventHandler PLCSimStateChanged;
+        public virtual extern event IS7ProSimEvents_PauseStateChangedEventHandler PauseStateChanged;
+        public virtual extern event IS7ProSimEvents_ScanModeChangedEventHandler ScanModeChanged;
     }
 
     #region Enumerations

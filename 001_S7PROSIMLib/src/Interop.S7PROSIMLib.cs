@@ -157,6 +157,28 @@ namespace S7PROSIMLib
         void StartPLCSimExt([In] [MarshalAs(UnmanagedType.BStr)] String plcFile);
     }
     
+    [ComImport]
+    [GuidAttribute("83CC0D81-FEDA-11D1-BE76-0060B06816CF")]
+    [CoClass(typeof(S7ProSimClass))]
+    public interface S7ProSim : IS7ProSim, IS7ProSimEvents_Event {
+    }
+    
+    /// <summary>
+    /// The runtime hands every subscription on this interface to the event provider.
+    /// </summary>
+    [ComEventInterface(typeof(IS7ProSimEvents), typeof(IS7ProSimEvents_EventProvider))]
+    public interface IS7ProSimEvents_Event {
+        event IS7ProSimEvents_ScanFinishedEventHandler ScanFinished;
+        
+        event IS7ProSimEvents_ConnectionErrorEventHandler ConnectionError;
+        
+        event IS7ProSimEvents_PLCSimStateChangedEventHandler PLCSimStateChanged;
+        
+        event IS7ProSimEvents_PauseStateChangedEventHandler PauseStateChanged;
+        
+        event IS7ProSimEvents_ScanModeChangedEventHandler ScanModeChanged;
+    }
+    
     /// <summary>
     /// Sink calls come through the vtable (InterfaceIsIUnknown), so these methods must stay in the
     /// source interface's order and signatures. Reordering them would dispatch each event to the
@@ -583,6 +605,62 @@ namespace S7PROSIMLib
             // Cleanup has already run through the explicit Finalize call, so the runtime is told
             // not to run the finalizer again.
             System.GC.SuppressFinalize(this);
+        }
+    }
+    
+    internal sealed partial class IS7ProSimEvents_EventProvider {
+        event IS7ProSimEvents_ScanFinishedEventHandler IS7ProSimEvents_Event.ScanFinished {
+            add { add_ScanFinished(value); }
+            remove { remove_ScanFinished(value); }
+        }
+        
+        event IS7ProSimEvents_ConnectionErrorEventHandler IS7ProSimEvents_Event.ConnectionError {
+            add { add_ConnectionError(value); }
+            remove { remove_ConnectionError(value); }
+        }
+        
+        event IS7ProSimEvents_PLCSimStateChangedEventHandler IS7ProSimEvents_Event.PLCSimStateChanged {
+            add { add_PLCSimStateChanged(value); }
+            remove { remove_PLCSimStateChanged(value); }
+        }
+        
+        event IS7ProSimEvents_PauseStateChangedEventHandler IS7ProSimEvents_Event.PauseStateChanged {
+            add { add_PauseStateChanged(value); }
+            remove { remove_PauseStateChanged(value); }
+        }
+        
+        event IS7ProSimEvents_ScanModeChangedEventHandler IS7ProSimEvents_Event.ScanModeChanged {
+            add { add_ScanModeChanged(value); }
+            remove { remove_ScanModeChanged(value); }
+        }
+        
+        /// <summary>
+        /// Unadvises every sink still in the list and releases the connection point. It runs as a
+        /// finalizer's body, so it never throws; both fields are cleared in any case.
+        /// </summary>
+#pragma warning disable 0465
+        public void Finalize() {
+#pragma warning restore 0465
+            int i;
+            int j;
+            IS7ProSimEvents_SinkHelper sinkHelper;
+            lock (this) {
+                try {
+                    if ((m_ConnectionPoint != null)) {
+                        i = m_aEventSinkHelpers.Count;
+                        j = 0;
+                        for (; (j < i); j = (j + 1)) {
+                            sinkHelper = ((IS7ProSimEvents_SinkHelper)(m_aEventSinkHelpers[j]));
+                            m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
+                        }
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+                    }
+                }
+                catch (System.Exception) {
+                }
+                m_ConnectionPoint = null;
+                m_aEventSinkHelpers = null;
+            }
         }
     }
 }
