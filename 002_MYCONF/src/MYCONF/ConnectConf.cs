@@ -91,7 +91,6 @@ namespace MYCONF
             data = dcb;
             ReadCounter = 0;
             WriteCounter = 0;
-            Stop = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
